@@ -92,21 +92,21 @@ public class CustomerManager : MonoBehaviour
 
     private void GameEvents_DrawGuess(List<DrawingGuess> guesses)
     {
-        // otherGuess ends as the most probable guess whose name differs from the request by exact
+        // otherGuess ends as the most probable guess whose name differs from the request, ignoring
         // case; it feeds the {1} slot of the reply.
         DrawingGuess otherGuess = null;
         DrawingGuess correctGuess = null;
         foreach (DrawingGuess g in guesses)
         {
-            // The request match ignores case, but the otherGuess filter below does not, so a guess
-            // differing only in case can fill both.
+            // The request match and the otherGuess filter below both ignore case, so a guess
+            // differing only in case is the request and never the other guess.
             if (g.name.ToLower() == m_currentRequest.ToLower())
             {
                 correctGuess = g;
             }
             if (otherGuess == null || otherGuess.prob < g.prob)
             {
-                if (g.name != m_currentRequest)
+                if (g.name.ToLower() != m_currentRequest.ToLower())
                 {
                     otherGuess = g;
                 }
