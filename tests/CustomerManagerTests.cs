@@ -3,16 +3,19 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using DIALOG_TYPE = CustomerManager.DIALOG_TYPE;
 
 /// <summary>
 /// One class, as the tests share CustomerManager.Instance, the events and PlayerPrefs.
 /// </summary>
 public class CustomerManagerTests : IDisposable
 {
+    private static readonly string s_data = Path.Combine(AppContext.BaseDirectory, "data");
+
     private CustomerManager m_manager;
     private int m_offer;
     private bool m_isFinal;
-    private CustomerManager.DIALOG_TYPE m_type;
+    private DIALOG_TYPE m_type;
     private string m_guess;
 
     public CustomerManagerTests()
@@ -34,7 +37,7 @@ public class CustomerManagerTests : IDisposable
         m_isFinal = isFinal;
     }
 
-    private void OnChangedEvaluation(CustomerManager.DIALOG_TYPE type, string guess)
+    private void OnChangedEvaluation(DIALOG_TYPE type, string guess)
     {
         m_type = type;
         m_guess = guess;
@@ -69,9 +72,8 @@ public class CustomerManagerTests : IDisposable
     [Fact]
     public void StartsWithACustomerOfTheSavedLevel()
     {
-        string data = Path.Combine(AppContext.BaseDirectory, "data");
-        GameConfig config = Program.LoadAsset<GameConfig>(data);
-        CustomerManager manager = Start(1, config, Program.LoadAsset<LevelUpCost>(data));
+        GameConfig config = Program.LoadAsset<GameConfig>(s_data);
+        CustomerManager manager = Start(1, config, Program.LoadAsset<LevelUpCost>(s_data));
 
         RequestLevel level = config.levels[1];
         Assert.Equal(2, manager.GetCurrentCustomer().level);
@@ -85,7 +87,86 @@ public class CustomerManagerTests : IDisposable
         Start(0, Config(60, 2, "Apple"), new LevelUpCost());
         Draw(("apple", 0.3f), ("cat", 0.2f));
 
-        Assert.Equal(CustomerManager.DIALOG_TYPE.NOT_GOOD_ENOUGH, m_type);
+        Assert.Equal(DIALOG_TYPE.NOT_GOOD_ENOUGH, m_type);
         Assert.Equal("cat", m_guess);
+    }
+
+    [Fact]
+    public void JudgesADrawingByTheRequestsProbabilityAndTheStrikes()
+    {
+        Start(0, Config(60, 2, "apple"), new LevelUpCost());
+
+        Draw(("dog", 0.5f), ("cat", 0.9f));
+        Assert.Equal(DIALOG_TYPE.NOT_TOP_GUESS, m_type);
+        Assert.Equal("cat", m_guess);
+        Assert.InRange(m_offer, 1, 24);
+
+        Draw(("apple", 0.59f));
+        Assert.Equal(DIALOG_TYPE.NOT_GOOD_ENOUGH, m_type);
+        Assert.InRange(m_offer, 25, 49);
+
+        Draw(("apple", 0.6f));
+        Assert.Equal(DIALOG_TYPE.MORE_STRIKES_NEEDED, m_type);
+        Assert.InRange(m_offer, 50, 74);
+        Assert.False(m_isFinal);
+
+        Draw(("apple", 0.1f));
+        Assert.Equal(DIALOG_TYPE.SUCCESS, m_type);
+        Assert.Equal(100, m_offer);
+        Assert.True(m_isFinal);
+    }
+
+    [Fact]
+    public void LinesTakeAnBeforeVowelsAndAreNotFoundWhenMissing()
+    {
+        GameConfig config = Config(60, 2, "apple");
+        config.customers[0].dialogOptions[0].notTopGuess = new[] { "Not a {0}, a {1}." };
+        config.customers[0].dialogOptions[0].success = new string[0];
+        CustomerManager manager = Start(0, config, new LevelUpCost());
+
+        Assert.Equal("Not an <b><color=#98FB98>apple</color></b>, an <b><color=#F08080>egg</color></b>.", manager.GetCustomerDialog(DIALOG_TYPE.NOT_TOP_GUESS, "egg"));
+        Assert.Equal("NOT FOUND", manager.GetCustomerDialog(DIALOG_TYPE.SUCCESS));
+    }
+
+    [Fact]
+    public void NextCustomerClearsStrikesAndHighLevelsFallBackToTheHighestFilled()
+    {
+        CustomerManager manager = Start(0, Config(60, 2, "apple"), new LevelUpCost());
+        Draw(("apple", 0.9f));
+        manager.GetNextCustomer();
+        Draw(("apple", 0.9f));
+        Assert.Equal(DIALOG_TYPE.MORE_STRIKES_NEEDED, m_type);
+
+        manager = Start(5, Program.LoadAsset<GameConfig>(s_data), Program.LoadAsset<LevelUpCost>(s_data));
+        Assert.Equal(2, manager.GetCurrentCustomer().level);
+    }
+
+    [Fact]
+    public void LevelUpCostsTheTablesPriceAndTheRaisedLevelIsKept()
+    {
+        GameConfig config = Config(60, 2, "apple");
+        LevelUpCost levelUpCost = new LevelUpCost { cost = new[] { 100, 250 } };
+        CustomerManager manager = Start(1, config, levelUpCost);
+        Assert.Equal(250, manager.GetLevelUpCost(1));
+        Assert.Equal(int.MaxValue, manager.GetLevelUpCost(2));
+
+        manager.IncreaseLevel();
+        Program.Destroy(manager);
+        m_manager = Program.Wake(config, levelUpCost);
+        Assert.Equal(2, m_manager.CustomerLevel);
+    }
+
+    [Fact]
+    public void ListOfWeightZeroIsNeverDrawnFrom()
+    {
+        GameConfig config = Config(60, 2, "always");
+        WordWeight never = new WordWeight { list = new RequestList { words = new[] { "never" } }, weight = 0 };
+        config.levels[0].levelWords = new[] { config.levels[0].levelWords[0], never };
+        CustomerManager manager = Start(0, config, new LevelUpCost());
+        for (int i = 0; i < 100; ++i)
+        {
+            Assert.Equal("always", manager.GetCurrentRequest());
+            manager.GetNextCustomer();
+        }
     }
 }
