@@ -44,12 +44,13 @@ public class CustomerManagerTests : IDisposable
     }
 
     /// <summary>
-    /// One level-1 customer asking for one of the words, with a max offer of 100 and no dialog lines.
+    /// One level-1 customer of strictness 60 and two strikes asking for the word, with a max offer of 100
+    /// and no dialog lines.
     /// </summary>
-    private static GameConfig Config(float stricness, int nStrikes, params string[] words)
+    private static GameConfig Config(string word)
     {
-        CustomerData customer = new CustomerData { level = 1, stricness = stricness, nStrikes = nStrikes, dialogOptions = new[] { new DialogList() } };
-        RequestLevel level = new RequestLevel { minReward = 100, maxReward = 100, levelWords = new[] { new WordWeight { list = new RequestList { words = words }, weight = 1 } } };
+        CustomerData customer = new CustomerData { level = 1, stricness = 60, nStrikes = 2, dialogOptions = new[] { new DialogList() } };
+        RequestLevel level = new RequestLevel { minReward = 100, maxReward = 100, levelWords = new[] { new WordWeight { list = new RequestList { words = new[] { word } }, weight = 1 } } };
         return new GameConfig { customers = new[] { customer }, levels = new[] { level } };
     }
 
@@ -84,7 +85,7 @@ public class CustomerManagerTests : IDisposable
     [Fact]
     public void RequestInOtherCaseIsMatchedAndNotNamedAsTheOtherGuess()
     {
-        Start(0, Config(60, 2, "Apple"), new LevelUpCost());
+        Start(0, Config("Apple"), new LevelUpCost());
         Draw(("apple", 0.3f), ("cat", 0.2f));
 
         Assert.Equal(DIALOG_TYPE.NOT_GOOD_ENOUGH, m_type);
@@ -94,7 +95,7 @@ public class CustomerManagerTests : IDisposable
     [Fact]
     public void JudgesADrawingByTheRequestsProbabilityAndTheStrikes()
     {
-        Start(0, Config(60, 2, "apple"), new LevelUpCost());
+        Start(0, Config("apple"), new LevelUpCost());
 
         Draw(("dog", 0.5f), ("cat", 0.9f));
         Assert.Equal(DIALOG_TYPE.NOT_TOP_GUESS, m_type);
@@ -119,7 +120,7 @@ public class CustomerManagerTests : IDisposable
     [Fact]
     public void LinesTakeAnBeforeVowelsAndAreNotFoundWhenMissing()
     {
-        GameConfig config = Config(60, 2, "apple");
+        GameConfig config = Config("apple");
         config.customers[0].dialogOptions[0].notTopGuess = new[] { "Not a {0}, a {1}." };
         config.customers[0].dialogOptions[0].success = new string[0];
         CustomerManager manager = Start(0, config, new LevelUpCost());
@@ -131,7 +132,7 @@ public class CustomerManagerTests : IDisposable
     [Fact]
     public void NextCustomerClearsStrikesAndHighLevelsFallBackToTheHighestFilled()
     {
-        CustomerManager manager = Start(0, Config(60, 2, "apple"), new LevelUpCost());
+        CustomerManager manager = Start(0, Config("apple"), new LevelUpCost());
         Draw(("apple", 0.9f));
         manager.GetNextCustomer();
         Draw(("apple", 0.9f));
@@ -144,7 +145,7 @@ public class CustomerManagerTests : IDisposable
     [Fact]
     public void LevelUpCostsTheTablesPriceAndTheRaisedLevelIsKept()
     {
-        GameConfig config = Config(60, 2, "apple");
+        GameConfig config = Config("apple");
         LevelUpCost levelUpCost = new LevelUpCost { cost = new[] { 100, 250 } };
         CustomerManager manager = Start(1, config, levelUpCost);
         Assert.Equal(250, manager.GetLevelUpCost(1));
@@ -159,7 +160,7 @@ public class CustomerManagerTests : IDisposable
     [Fact]
     public void ListOfWeightZeroIsNeverDrawnFrom()
     {
-        GameConfig config = Config(60, 2, "always");
+        GameConfig config = Config("always");
         WordWeight never = new WordWeight { list = new RequestList { words = new[] { "never" } }, weight = 0 };
         config.levels[0].levelWords = new[] { config.levels[0].levelWords[0], never };
         CustomerManager manager = Start(0, config, new LevelUpCost());
