@@ -338,12 +338,12 @@ public class CustomerManager : MonoBehaviour
         {
             string final = list[UnityEngine.Random.Range(0, list.Count)];
             
-            // Turns "a {0}" into "an {0}" for a vowel-initial word; only the first " {0}" gets the
-            // n.
+            // Turns "a {0}" into "an {0}" for a vowel-initial word; only the first " {0}" is looked
+            // at, and it gets the n only when the word before it is the article a or A.
             if(!String.IsNullOrEmpty(m_currentRequest) && StartWithVowel(m_currentRequest))
             {
                 int index = final.IndexOf(" {0}");
-                if (index >= 0)
+                if (index >= 1 && (final[index - 1] == 'a' || final[index - 1] == 'A') && (index == 1 || !Char.IsLetter(final[index - 2])))
                 {
                     final = final.Insert(index, "n");
                 }
@@ -351,7 +351,7 @@ public class CustomerManager : MonoBehaviour
             if (!String.IsNullOrEmpty(currentGuess) && StartWithVowel(currentGuess))
             {
                 int index = final.IndexOf(" {1}");
-                if (index >= 0)
+                if (index >= 1 && (final[index - 1] == 'a' || final[index - 1] == 'A') && (index == 1 || !Char.IsLetter(final[index - 2])))
                 {
                     final = final.Insert(index, "n");
                 }
