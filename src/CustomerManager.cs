@@ -343,7 +343,7 @@ public class CustomerManager : MonoBehaviour
             if(!String.IsNullOrEmpty(m_currentRequest) && StartWithVowel(m_currentRequest))
             {
                 int index = final.IndexOf(" {0}");
-                if (index >= 1 && (final[index - 1] == 'a' || final[index - 1] == 'A') && (index == 1 || !Char.IsLetter(final[index - 2])))
+                if (FollowsArticleA(final, index))
                 {
                     final = final.Insert(index, "n");
                 }
@@ -351,7 +351,7 @@ public class CustomerManager : MonoBehaviour
             if (!String.IsNullOrEmpty(currentGuess) && StartWithVowel(currentGuess))
             {
                 int index = final.IndexOf(" {1}");
-                if (index >= 1 && (final[index - 1] == 'a' || final[index - 1] == 'A') && (index == 1 || !Char.IsLetter(final[index - 2])))
+                if (FollowsArticleA(final, index))
                 {
                     final = final.Insert(index, "n");
                 }
@@ -364,6 +364,12 @@ public class CustomerManager : MonoBehaviour
 
             return final;
         }
+    }
+
+    private bool FollowsArticleA(string text, int index)
+    {
+        // True when the word right before text[index] is the article a or A.
+        return index >= 1 && (text[index - 1] == 'a' || text[index - 1] == 'A') && (index == 1 || !Char.IsLetter(text[index - 2]));
     }
 
     private bool StartWithVowel(string word)
